@@ -955,6 +955,19 @@ namespace IXVEVO.InstallManager.CSI
         public List<WiFiNetworkArchitecture> CashedDiscoveredWifiList { get; set; }
 
         /// <summary>
+        /// The feature pages the wizard shows, set by the client.
+        /// </summary>
+        public List<InstallFeaturePageItem> InstallFeaturePages { get; set; }
+
+        /// <summary>
+        /// The system condition items of the installer config.
+        /// </summary>
+        public List<SystemCheckClassificationType> SystemChecks
+        {
+            get { return m_installerConfig.SystemConditionItems; }
+        }
+
+        /// <summary>
         /// Provide access to list of available post install customer visible features.
         /// </summary>
         public List<CustomerVisibleFeature> PostInstallFeaturesAvailable

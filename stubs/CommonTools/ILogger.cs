@@ -1,0 +1,13 @@
+// Replacement for IXVEVO.CommonTools.CSI (not in this repository): the diagnostic log the install manager writes to.
+using System;
+
+namespace IXVEVO.CommonTools.CSI
+{
+    public interface ILogger
+    {
+        void LogInfo(string message, LogCat category);
+        void LogWarning(string message, LogCat category);
+        void LogError(string message, LogCat category);
+        void LogError(Exception exception, LogCat category);
+    }
+}
