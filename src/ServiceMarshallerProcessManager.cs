@@ -55,7 +55,9 @@ namespace IXVEVO.InstallManager.CSI
         {
             bool isRunning = ( ServiceMarshallerState.Started == m_smState ) || ( ServiceMarshallerState.Running == m_smState );
 
-            if ((null != m_serviceProcess))
+            // The state is tested first: after a failed start the process object has no process, and
+            // HasExited would throw.
+            if (isRunning && (null != m_serviceProcess))
             {
                 return m_serviceProcess.HasExited ? false : isRunning;
             }

@@ -57,12 +57,15 @@ namespace IXVEVO.InstallManager.Tests
         }
 
         /// <summary>
-        /// Runs an action with PATH not holding the helper, so that it cannot be started.
+        /// Runs an action with neither PATH nor the working directory holding the helper, so that it cannot
+        /// be started.
         /// </summary>
         public static void WithoutHelperOnPath(Action action)
         {
             string path = Environment.GetEnvironmentVariable("PATH");
+            string workingDirectory = Directory.GetCurrentDirectory();
             Environment.SetEnvironmentVariable("PATH", "/nonexistent");
+            Directory.SetCurrentDirectory(Path.GetTempPath());
             try
             {
                 action();
@@ -70,6 +73,7 @@ namespace IXVEVO.InstallManager.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("PATH", path);
+                Directory.SetCurrentDirectory(workingDirectory);
             }
         }
 
