@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using IXVEVO.CommonTools.CSI;
 using System.ServiceModel;
 using IXVEVO.InstallConfig.CSI;
@@ -62,6 +63,7 @@ namespace IXVEVO.InstallManager.CSI
         /// </summary>
         private const int m_checkStatusAttempts = 50;
         private const int m_checkStatusIntervalMilliseconds = 200;
+        private const int m_checkStatusTimeoutMilliseconds = 3000;
 
         private readonly ILogger m_logger;
         private readonly IServiceMarshallerProcessManager m_processManager;
@@ -95,19 +97,28 @@ namespace IXVEVO.InstallManager.CSI
         {
             m_eventName = eventName;
 
-            if (!m_processManager.StartService(eventName))
-            {
-                m_logger.LogError("The service marshaller process did not start.", LogCat.Initialize);
-                return false;
-            }
-
             for (int attempt = 0; attempt < m_checkStatusAttempts; attempt++)
             {
+                // Asked on every attempt: a helper that an earlier step is still shutting down counts as
+                // running at first, and once it is stopped the process manager starts a fresh one.
+                if (!m_processManager.StartService(eventName))
+                {
+                    m_logger.LogError("The service marshaller process did not start.", LogCat.Initialize);
+                    return false;
+                }
+
                 try
                 {
-                    // Creating the channel connects, so it fails too until the helper listens.
-                    CreateChannel();
-                    if (m_channel.CheckStatus())
+                    // Creating the channel connects, so it fails too until the helper listens. A
+                    // connection made while the helper is still opening can go unanswered, with no
+                    // timeout of its own, so each try is bounded and a new channel is made.
+                    Task<bool> check = Task.Run(() =>
+                    {
+                        CreateChannel();
+                        return m_channel.CheckStatus();
+                    });
+
+                    if (check.Wait(m_checkStatusTimeoutMilliseconds) && check.Result)
                     {
                         m_processManager.ReportChannelOk();
                         return true;

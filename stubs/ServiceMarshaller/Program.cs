@@ -31,7 +31,15 @@ namespace IXVEVO.ServiceMarshaller
                 Console.WriteLine("Listening at " + address);
 
                 service.ShutdownRequested.WaitOne();
-                host.Close();
+                try
+                {
+                    host.Close(TimeSpan.FromSeconds(2));
+                }
+                catch (TimeoutException)
+                {
+                    // A client still waiting on another call does not hold the helper open.
+                    host.Abort();
+                }
             }
 
             Console.WriteLine("Stopped");
