@@ -33,7 +33,7 @@ namespace IXVEVO.InstallManager.Tests
             m_client.ShutDownServiceMarshaller();
             TestInstaller.WaitForHelperPort();
             m_installerEvent.CloseEvent();
-            Directory.Delete(m_work, true);
+            TestInstaller.DeleteFolder(m_work);
         }
 
         [Fact]

@@ -81,7 +81,21 @@ namespace IXVEVO.InstallManager.Tests
         {
             Graph.ServiceClient.ShutDownServiceMarshaller();
             WaitForHelperPort();
-            Directory.Delete(Work, true);
+            DeleteFolder(Work);
+        }
+
+        /// <summary>
+        /// A process manager's watcher thread may still be logging there; such a folder is left behind.
+        /// </summary>
+        public static void DeleteFolder(string folder)
+        {
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+            }
         }
 
         public static void WaitForHelperPort()
