@@ -434,9 +434,7 @@ namespace IXVEVO.InstallManager.CSI
             {
                 if (m_installerConfig != null)
                 {
-                    // This tests ProductInfo but returns InstallationInfo, so a null
-                    // InstallationInfo is returned rather than thrown.
-                    if (m_installerConfig.ProductInfo != null)
+                    if (m_installerConfig.InstallationInfo != null)
                     {
                         return m_installerConfig.InstallationInfo;
                     }
@@ -2642,10 +2640,7 @@ namespace IXVEVO.InstallManager.CSI
                     m_logger.LogError("Could not start serviceMarshaller, returning failure", LogCat.InstallManager);
                     
                     returnStatus = ReturnStatusType.FinishFailError;
-                    // When the marshaller fails to start, cleanup reports through the uninstall
-                    // completion event rather than the cleanup one. This also sets
-                    // m_isUninstallComplete and not m_isCleanupComplete.
-                    FireUninstallCompleteEvent("Cleanup", new CompletionEventData(StatusEventType.CleanupEvent, returnStatus));
+                    FireCleanupCompleteEvent("Cleanup", new CompletionEventData(StatusEventType.CleanupEvent, returnStatus));
                 }
 
                 m_logger.LogInfo("Returning: " + returnStatus, LogCat.InstallManager);
@@ -4206,9 +4201,8 @@ namespace IXVEVO.InstallManager.CSI
             List<CustomerVisibleFeature> tempList = new List<CustomerVisibleFeature>();
             CustomerVisibleFeature feature;
 
-            // Reading and writing these properties passes through to the PDU manager. The same
-            // list instance is then cleared and reused for the selected features, so the available
-            // list just stored is emptied too unless the PDU manager copies it.
+            // Reading and writing these properties passes through to the PDU manager. The selected
+            // features get a list of their own, as the PDU manager keeps the available list it is given.
             if (this.InstallFeaturesAvailable != null)
             {
                 if (this.InstallFeaturesAvailable.Count != 0)
@@ -4227,7 +4221,7 @@ namespace IXVEVO.InstallManager.CSI
                 }
             }
 
-            tempList.Clear();
+            tempList = new List<CustomerVisibleFeature>();
 
             if (this.InstallFeaturesSelected != null)
             {

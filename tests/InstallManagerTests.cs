@@ -289,5 +289,53 @@ namespace IXVEVO.InstallManager.Tests
                 Assert.False(installer.Manager.IsForcedUninstall);
             }
         }
+
+        [Fact]
+        public void InstallationInfoIsCheckedForItself_NotForTheProductInfo()
+        {
+            using (TestInstaller installer = new TestInstaller(config => Regex.Replace(config, "<InstallationInfo>.*</InstallationInfo>", string.Empty, RegexOptions.Singleline)))
+            {
+                Assert.Throws<ApplicationException>(() => installer.Manager.InstallationInfo);
+            }
+
+            using (TestInstaller installer = new TestInstaller(config => Regex.Replace(config, "<ProductInfo>.*</ProductInfo>", string.Empty, RegexOptions.Singleline)))
+            {
+                Assert.Equal(900, installer.Manager.InstallationInfo.InstallThreadTimeoutSeconds);
+            }
+        }
+
+        [Fact]
+        public void CleanupReportsThroughItsOwnEvent_WhenTheHelperCannotStart()
+        {
+            using (TestInstaller installer = Initialized())
+            {
+                CSI.InstallManager manager = installer.Manager;
+                installer.Graph.ServiceClient.ShutDownServiceMarshaller();
+                CompletionEventData completion = null;
+
+                TestInstaller.WithoutHelperOnPath(() => completion = TestInstaller.RunStep(handler => manager.CleanupComplete += handler, () => manager.Cleanup(true), ReturnStatusType.FinishFailError));
+
+                Assert.Equal(ReturnStatusType.FinishFailError, completion.Status);
+                Assert.True(manager.IsCleanupComplete);
+                Assert.False(manager.IsUninstallComplete);
+            }
+        }
+
+        [Fact]
+        public void ForcedMinimumInstallKeepsTheAvailableCriticalFeatures_InAListOfTheirOwn()
+        {
+            const string firmware = "<InstallablePDU PDUName=\"Firmware\" IsCritical=\"true\" IsCustomerVisibleAtInstall=\"true\" />";
+            using (TestInstaller installer = Initialized(config => config
+                .Replace("<MinimumOnlyConditions />", "<MinimumOnlyConditions>" + UnixCondition + "</MinimumOnlyConditions>")
+                .Replace("<InstallablePDU PDUName=\"PrintDriver\"", firmware + "<InstallablePDU PDUName=\"PrintDriver\"")))
+            {
+                CSI.InstallManager manager = installer.Manager;
+                Assert.Equal(ReturnStatusType.Success, manager.RunSystemChecks(false));
+
+                Assert.Equal(new[] { "Firmware", "PrintDriver" }, manager.InstallFeaturesAvailable.Select(feature => feature.Name));
+                Assert.Equal(new[] { "PrintDriver" }, manager.InstallFeaturesSelected.Select(feature => feature.Name));
+                Assert.NotSame(manager.InstallFeaturesAvailable, manager.InstallFeaturesSelected);
+            }
+        }
     }
 }
