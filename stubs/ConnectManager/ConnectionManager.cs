@@ -42,7 +42,6 @@ namespace IXVEVO.ConnectManager.CSI
         private volatile int m_pnpPercentComplete;
         private volatile bool m_isListeningForPnP;
         private bool m_isPnPSuppressed;
-        private bool m_isPortLocked = true;
 
         public ConnectionManager(ILogger logger, IInstallerConfig installerConfig, string devicesPath)
         {
@@ -177,7 +176,7 @@ namespace IXVEVO.ConnectManager.CSI
 
         public ReturnStatusType ReleaseExclusiveLock()
         {
-            m_isPortLocked = false;
+            m_logger.LogInfo("Port lock released", LogCat.Main);
             return ReturnStatusType.Success;
         }
 
@@ -191,8 +190,7 @@ namespace IXVEVO.ConnectManager.CSI
                 return ReturnStatusType.Failure;
             }
 
-            m_isPortLocked = true;
-            m_logger.LogInfo("Port locked: " + m_isPortLocked, LogCat.Main);
+            m_logger.LogInfo("Port locked again", LogCat.Main);
             return ReturnStatusType.Success;
         }
 

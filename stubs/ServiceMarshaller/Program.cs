@@ -47,7 +47,7 @@ namespace IXVEVO.ServiceMarshaller
         }
     }
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class DIFxServiceMarshaller : IDIFxServiceMarshaller
     {
         private const int ErrorFileNotFound = 2;
