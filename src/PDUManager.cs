@@ -949,9 +949,6 @@ namespace IXVEVO.InstallManager.CSI
 
             foreach (IPDUEngine pduEngineActivateIterator in pduEngineList)
             {
-                // The returned value is the status of the last engine checked. So a Warning from
-                // the final engine becomes the overall result, while a Warning from an earlier
-                // engine is hidden by a later Success.
                 activatePDUsReturn = pduEngineActivateIterator.ActivatePDUsForThisEngine();                            
 
                 switch (activatePDUsReturn)
@@ -985,6 +982,9 @@ namespace IXVEVO.InstallManager.CSI
                 // The unused engines must be removed before BuildFeatureList, so that PDUs of
                 // engines that did not activate never reach the feature lists.
                 CleanUpUnusedPDUEngines(unusedPDUEngineList);
+
+                // Whichever engine warned, the result is a Warning only when no engine is left.
+                activatePDUsReturn = (m_installablePDUEngineList.Count > 0) ? ReturnStatusType.Success : ReturnStatusType.Warning;
                 
                 BuildFeatureList();
             }
@@ -1371,8 +1371,7 @@ namespace IXVEVO.InstallManager.CSI
         /// Maps completed steps to a percentage clamped between 5 and 100, so a started phase never
         /// shows 0%. Example: 3 of 8 steps gives 300 / 8 = 37; 1 of 40 gives 2, which is shown as
         /// 5; 9 of 8 gives 112, which is shown as 100. Integer division truncates, so 2 of 3 shows
-        /// 66. numSteps of zero throws DivideByZeroException, which happens when no activated
-        /// engine reports steps for the phase.
+        /// 66. A phase for which no activated engine reports steps has nothing to do, and shows 100.
         /// </summary>
         private int ComputePercentComplete(int stepsComplete, int numSteps)
         {
@@ -1380,7 +1379,7 @@ namespace IXVEVO.InstallManager.CSI
 
             // The multiply comes before the divide on purpose: 100 * 3 / 8 is 37, while 3 / 8 *
             // 100 would be 0 under integer division.
-            int pctComplete = 100 * stepsComplete / numSteps;
+            int pctComplete = (numSteps > 0) ? 100 * stepsComplete / numSteps : 100;
 
             if (pctComplete > 100)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using IXVEVO.CommonTypes.CSI;
 using IXVEVO.PDUObjects.CSI;
 using Xunit;
@@ -79,17 +80,24 @@ namespace IXVEVO.InstallManager.Tests
         }
 
         [Fact]
-        public void InitializeDropsAnEngineWithNoPDUs_AndAWarningFromTheLastEngineLeavesItUninitialized()
+        public void InitializeDropsAnEngineWithNoPDUs_WhereverItStands_AndWarnsWhenNoEngineIsLeft()
         {
             CSI.PDUManager manager = Initialized(config => config.Replace("<PDUEngineItems>", "<PDUEngineItems>" + EmptyEngine));
             manager.PrepareToInstall();
             Assert.Equal(100, manager.PrepareToInstallPercentComplete);
 
+            manager = Initialized(config => config.Replace("</PDUEngineItems>", EmptyEngine + "</PDUEngineItems>"));
+            Assert.Equal(new[] { "PrintDriver", "ScanSoftware" }, Names(manager.InstallFeaturesAvailable));
+
             m_installer.Dispose();
-            m_installer = new TestInstaller(config => config.Replace("</PDUEngineItems>", EmptyEngine + "</PDUEngineItems>"));
+            m_installer = new TestInstaller(config => Regex.Replace(config, "<PDUEngineItems>.*</PDUEngineItems>", "<PDUEngineItems>" + EmptyEngine + "</PDUEngineItems>", RegexOptions.Singleline));
             Assert.Equal(ReturnStatusType.Warning, Manager.Initialize());
             Assert.False(Manager.IsInitialized);
             Assert.Equal("Some software is not available", m_installer.Graph.UserErrors.GetErrorTitle());
+
+            // A phase with no engine to run has no steps, and nothing left to do.
+            Assert.Equal(ReturnStatusType.Success, Manager.Cleanup());
+            Assert.Equal(100, Manager.CleanupPercentComplete);
         }
 
         [Fact]
