@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Text;
 using IXVEVO.CommonTools.CSI;
 using System.Threading;
 
@@ -14,6 +15,8 @@ namespace IXVEVO.InstallManager.CSI
     public class ServiceMarshallerProcessManager : IXVEVO.InstallManager.CSI.IServiceMarshallerProcessManager
     {
         private Process m_serviceProcess;
+        // The helper's output and error text, read while it runs so that it never blocks on a full pipe.
+        private StringBuilder m_serviceOutput = new StringBuilder();
         private const string m_serviceName = "hpbcsiServiceMarshaller";
         private ILogger m_logger;
         // Running indicates we think the process is running
@@ -115,11 +118,24 @@ namespace IXVEVO.InstallManager.CSI
             // started by this class.
             foreach (Process p in existingProcesses)
             {
-                p.Kill();
-                m_logger.LogError("existing Service detected, killed it",LogCat.Initialize);
+                try
+                {
+                    p.Kill();
+                    p.WaitForExit(m_waitInterval * 1000);
+                    m_logger.LogError("existing Service detected, killed it",LogCat.Initialize);
+                }
+                catch (InvalidOperationException)
+                {
+                    // It exited between the lookup and the kill.
+                }
+                p.Dispose();
             }
 
             //should be ready to start the process again
+            if (null != m_serviceProcess)
+            {
+                m_serviceProcess.Dispose();
+            }
             m_serviceProcess = new Process();
             // The executable is found relative to the working directory, and the event name is
             // passed as its only argument.
@@ -138,10 +154,15 @@ namespace IXVEVO.InstallManager.CSI
             {
                 // State moves to Started only on a successful start; a launch failure is logged
                 // and returns false with the state unchanged.
+                m_serviceOutput = new StringBuilder();
+                m_serviceProcess.OutputDataReceived += OnServiceOutput;
+                m_serviceProcess.ErrorDataReceived += OnServiceOutput;
                 startResult = m_serviceProcess.Start();
                 if (startResult)
                 {
                     m_smState = ServiceMarshallerState.Started;
+                    m_serviceProcess.BeginOutputReadLine();
+                    m_serviceProcess.BeginErrorReadLine();
                 }
             }
             catch (Win32Exception e)
@@ -212,9 +233,12 @@ namespace IXVEVO.InstallManager.CSI
                 }
 
                 m_logger.LogInfo("Service Output: ", LogCat.Initialize);
-                // Standard output is read only after exit or kill, so this read does not block on
-                // a live process.
-                m_logger.LogInfo(Environment.NewLine + m_serviceProcess.StandardOutput.ReadToEnd(), LogCat.Initialize);
+                // The wait with no limit returns once the output read while the helper ran has all come in.
+                m_serviceProcess.WaitForExit();
+                lock (m_serviceOutput)
+                {
+                    m_logger.LogInfo(Environment.NewLine + m_serviceOutput, LogCat.Initialize);
+                }
                 m_logger.LogInfo("ServiceStopped", LogCat.Initialize);
                 m_smState = ServiceMarshallerState.Stopped;
             }
@@ -225,6 +249,17 @@ namespace IXVEVO.InstallManager.CSI
                 m_smState = ServiceMarshallerState.Stopped;
             }
             return;
+        }
+
+        private void OnServiceOutput(object sender, DataReceivedEventArgs e)
+        {
+            if (null != e.Data)
+            {
+                lock (m_serviceOutput)
+                {
+                    m_serviceOutput.AppendLine(e.Data);
+                }
+            }
         }
       
     }

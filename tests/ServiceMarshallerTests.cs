@@ -96,6 +96,35 @@ namespace IXVEVO.InstallManager.Tests
         }
 
         [Fact]
+        public void AHelperThatWritesMoreThanAPipeHolds_RunsToItsEnd()
+        {
+            string folder = Path.Combine(m_work, "talkative");
+            Directory.CreateDirectory(folder);
+            string helper = Path.Combine(folder, "hpbcsiServiceMarshaller.exe");
+            File.WriteAllText(helper, "#!/bin/sh\nyes output | head -c 300000\nyes error | head -c 300000 >&2\necho done\n");
+            Process.Start("chmod", "+x " + helper).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            string workingDirectory = Directory.GetCurrentDirectory();
+            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                Assert.True(m_processManager.StartService(m_installerEvent.EventName));
+                for (int wait = 0; wait < 100 && m_processManager.IsRunning(); wait++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+
+                Assert.False(m_processManager.IsRunning());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.SetCurrentDirectory(workingDirectory);
+            }
+        }
+
+        [Fact]
         public void ProcessManagerIgnoresAShutDownWhenStopped_AndKillsAHelperThatDoesNotExit()
         {
             m_processManager.ShutDownService();
