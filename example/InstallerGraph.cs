@@ -14,11 +14,12 @@ namespace IXVEVO.InstallManager.Example
     /// <summary>
     /// The object graph a wizard's host builds: the replacements under stubs/, the engine provider, the PDU
     /// manager, the helper link and the install manager, from an installer config, a devices file and the
-    /// string tables. The log and the install-data file go in the work folder.
+    /// string tables. The log and the install-data file go in the work folder. A host with engine classes of its
+    /// own registers them through registerMoreEngines.
     /// </summary>
     public class InstallerGraph
     {
-        public InstallerGraph(string configPath, string devicesPath, string stringsFolder, string workFolder, IInstallOptions options)
+        public InstallerGraph(string configPath, string devicesPath, string stringsFolder, string workFolder, IInstallOptions options, Action<DIContainer> registerMoreEngines = null)
         {
             Logger = new Logger(Path.Combine(workFolder, "installer.log"));
             Strings = new StringLookup(stringsFolder, "en-us");
@@ -30,6 +31,10 @@ namespace IXVEVO.InstallManager.Example
             container.RegisterInstance<IInstallerConfig>(Config);
             container.RegisterInstance<IStringLookup>(Strings);
             container.RegisterType<IPDUEngine, StandInPDUEngine>(typeof(StandInPDUEngine).Name);
+            if (registerMoreEngines != null)
+            {
+                registerMoreEngines(container);
+            }
             EngineProvider = new PDUEngineProvider(Logger, container, Config);
             PDUManager = new PDUManager(Logger, Config, UserErrors, EngineProvider, Strings);
 

@@ -1903,6 +1903,7 @@ namespace IXVEVO.InstallManager.CSI
                 if (launchOnNewThread)
                 {
                     StartThreadWatchDogTimer(StatusEventType.SystemChecksEvent, m_defaultThreadTimeoutSeconds);
+                    m_systemChecksThread = ReadyToStart(m_systemChecksThread, this.ThreadedRunSystemChecks);
                     m_systemChecksThread.Start();
                     returnStatus = ReturnStatusType.Working;
                 }
@@ -1951,6 +1952,7 @@ namespace IXVEVO.InstallManager.CSI
                 if (launchOnNewThread)
                 {
                     StartThreadWatchDogTimer(StatusEventType.PrepareToInstallEvent, m_installerConfig.InstallationInfo.PrepareToInstallThreadTimeoutSeconds);
+                    m_prepareToInstallThread = ReadyToStart(m_prepareToInstallThread, this.ThreadedPrepareToInstall);
                     m_prepareToInstallThread.Start();
                     returnStatus = ReturnStatusType.Working;
                 }
@@ -2421,6 +2423,7 @@ namespace IXVEVO.InstallManager.CSI
                 if (launchOnNewThread)
                 {
                     StartThreadWatchDogTimer(StatusEventType.InstallEvent, m_installerConfig.InstallationInfo.InstallThreadTimeoutSeconds);
+                    m_installThread = ReadyToStart(m_installThread, this.ThreadedInstall);
                     m_installThread.Start();
                     returnStatus = ReturnStatusType.Working;
                 }
@@ -2508,6 +2511,7 @@ namespace IXVEVO.InstallManager.CSI
                 if (launchOnNewThread)
                 {
                     StartThreadWatchDogTimer(StatusEventType.FinishInstallEvent, m_defaultThreadTimeoutSeconds);
+                    m_finishInstallThread = ReadyToStart(m_finishInstallThread, this.ThreadedFinishInstall);
                     m_finishInstallThread.Start();
                     returnStatus = ReturnStatusType.Working;
                 }
@@ -2563,6 +2567,7 @@ namespace IXVEVO.InstallManager.CSI
 
                 if (launchOnNewThread)
                 {
+                    m_postInstallThread = ReadyToStart(m_postInstallThread, this.ThreadedPostInstall);
                     m_postInstallThread.Start();
                     returnStatus = ReturnStatusType.Working;
                 }
@@ -2617,6 +2622,7 @@ namespace IXVEVO.InstallManager.CSI
                     if (launchOnNewThread)
                     {
                         StartThreadWatchDogTimer(StatusEventType.CleanupEvent, m_installerConfig.InstallationInfo.InstallThreadTimeoutSeconds);
+                        m_cleanupThread = ReadyToStart(m_cleanupThread, this.ThreadedCleanup);
                         m_cleanupThread.Start();
                         returnStatus = ReturnStatusType.Working;
                     }
@@ -2669,12 +2675,13 @@ namespace IXVEVO.InstallManager.CSI
 
             FireStatusEvent(null, new StatusEventData(StatusEventType.UninstallEvent, string.Empty, ReturnStatusType.Working, false, string.Empty, string.Empty, 1, 60, 100));
 
-            retVal = m_connectionManager.RemoveUSBSOWIOStack();
+            ReturnStatusType ioStackRetVal = m_connectionManager.RemoveUSBSOWIOStack();
 
             FireStatusEvent(null, new StatusEventData(StatusEventType.UninstallEvent, string.Empty, ReturnStatusType.Working, false, string.Empty, string.Empty, 1, 90, 100));
-            m_logger.LogInfo("))) RemoveUSBSOWIOStack: " + retVal, LogCat.InstallManager);
+            m_logger.LogInfo("))) RemoveUSBSOWIOStack: " + ioStackRetVal, LogCat.InstallManager);
 
-            return ReturnStatusType.Success;
+            // The queue's status comes first; once it is removed, the IO stack's status is returned.
+            return retVal.Equals(ReturnStatusType.Success) ? ioStackRetVal : retVal;
         }
 
         /// <summary>
@@ -2705,6 +2712,7 @@ namespace IXVEVO.InstallManager.CSI
                     if (launchOnNewThread)
                     {
                         StartThreadWatchDogTimer(StatusEventType.UninstallEvent, m_installerConfig.InstallationInfo.InstallThreadTimeoutSeconds);
+                        m_uninstallThread = ReadyToStart(m_uninstallThread, this.ThreadedUninstall);
                         m_uninstallThread.Start();
                         returnStatus = ReturnStatusType.Working;
                     }
@@ -3584,10 +3592,9 @@ namespace IXVEVO.InstallManager.CSI
                 m_defaultThreadTimeoutSeconds = 1200;
             }
 
-            // Each Thread object is created once here, and a Thread can be started only once, so a
-            // second launchOnNewThread call for the same phase throws ThreadStateException.
-            // Initialize runs this block only on the first successful initialization, so the
-            // threads are never rebuilt.
+            // Each Thread object is created here, and a Thread can be started only once, so each
+            // launchOnNewThread call passes its phase's thread through ReadyToStart, which replaces
+            // a thread that has already been started.
             m_systemChecksThread = new Thread(this.ThreadedRunSystemChecks);
             m_systemChecksThread.Name = "ThreadedRunSystemChecks";
 
@@ -3608,6 +3615,23 @@ namespace IXVEVO.InstallManager.CSI
 
             m_uninstallThread = new Thread(this.ThreadedUninstall);
             m_uninstallThread.Name = "ThreadedUninstall";
+        }
+
+        /// <summary>
+        /// Gives a phase's thread that can be started: the same one until it has been started, then a
+        /// new one with the same name for each later run, as a client may run a phase again as soon as
+        /// its completion event fires, while the earlier thread is still finishing.
+        /// </summary>
+        private static Thread ReadyToStart(Thread thread, ThreadStart threadStart)
+        {
+            if ((thread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
+            {
+                return thread;
+            }
+
+            Thread newThread = new Thread(threadStart);
+            newThread.Name = thread.Name;
+            return newThread;
         }
 
         /// <summary>
@@ -3683,9 +3707,9 @@ namespace IXVEVO.InstallManager.CSI
             switch (threadType)
             {
                 case StatusEventType.SystemChecksEvent:
-                    // Abort raises ThreadAbortException on the worker thread. The worker's catch
-                    // rethrows it, and the completion event is fired here instead, on the caller's
-                    // thread or the timer's thread.
+                    // Abort raises ThreadAbortException on the worker thread. It is raised again at
+                    // the end of the worker's catch, so the completion event is fired here instead,
+                    // on the caller's thread or the timer's thread.
                     m_systemChecksThread.Abort();
                     FireSystemChecksCompleteEvent("SystemCheck", new CompletionEventData(StatusEventType.SystemChecksEvent, ReturnStatusType.FinishFailError));
                     break;
@@ -3769,7 +3793,7 @@ namespace IXVEVO.InstallManager.CSI
                     // so only a real completion event can push the value to 100.
                     if (m_prepareToInstallPercentComplete < m_maximumPercentCompleteDisplayed)
                     {
-                        m_prepareToInstallPercentComplete++;
+                        Interlocked.Increment(ref m_prepareToInstallPercentComplete);
                     }
                 }
             }
@@ -3780,7 +3804,7 @@ namespace IXVEVO.InstallManager.CSI
                 {
                     if (m_installPercentComplete < m_maximumPercentCompleteDisplayed)
                     {
-                        m_installPercentComplete++;
+                        Interlocked.Increment(ref m_installPercentComplete);
                     }
                 }
             }
@@ -3791,7 +3815,7 @@ namespace IXVEVO.InstallManager.CSI
                 {
                     if (m_uninstallPercentComplete < m_maximumPercentCompleteDisplayed)
                     {
-                        m_uninstallPercentComplete++;
+                        Interlocked.Increment(ref m_uninstallPercentComplete);
                     }
                 }
             }
@@ -3827,7 +3851,7 @@ namespace IXVEVO.InstallManager.CSI
             catch (Exception exception)
             {
                 m_logger.LogError("Exception Caught: " + exception.Message, LogCat.InstallManager);
-                throw;
+                returnStatus = ReturnStatusType.FinishFailError;
             }
 
             m_systemChecksPercentComplete = 100;
@@ -3865,12 +3889,11 @@ namespace IXVEVO.InstallManager.CSI
             catch (Exception exception)
             {
                 m_logger.LogError("Exception Caught: " + exception.Message, LogCat.InstallManager);
-                // On an exception the watchdog is stopped too, and the exception is rethrown. No
-                // completion event fires on this path, so the client hears nothing unless the
-                // watchdog had already fired.
+                // On an exception the watchdog is stopped too, and the step ends with a failure
+                // through its completion event below, as an exception on this thread would end the process.
                 StopStatusEventUpdateTimer();
                 StopThreadWatchDogTimer();
-                throw;
+                returnStatus = ReturnStatusType.FinishFailError;
             }
 
             UnSubscribeToPDUMgrEvents();
@@ -3922,7 +3945,7 @@ namespace IXVEVO.InstallManager.CSI
 
                     returnStatus = BuildNetworkPrintPath(m_networkDeviceToInstall);
 
-                    m_installPercentComplete++;
+                    Interlocked.Increment(ref m_installPercentComplete);
 
                     FireStatusEvent("Install", statusData);
 
@@ -3930,7 +3953,7 @@ namespace IXVEVO.InstallManager.CSI
 
                     m_networkDeviceToInstall.DomainName = returnedPrinter.DomainName;
 
-                    m_installPercentComplete++;
+                    Interlocked.Increment(ref m_installPercentComplete);
 
                     FireStatusEvent("Install", statusData);
                 }
@@ -3966,7 +3989,7 @@ namespace IXVEVO.InstallManager.CSI
                 m_logger.LogError("Exception Caught: " + exception.Message, LogCat.InstallManager);
                 StopStatusEventUpdateTimer();
                 StopThreadWatchDogTimer();
-                throw;
+                returnStatus = ReturnStatusType.FinishFailError;
             }
 
             UnSubscribeToPDUMgrEvents();
@@ -3985,6 +4008,8 @@ namespace IXVEVO.InstallManager.CSI
         {
             m_logger.LogInfo("Running FinishInstall() on new thread.", LogCat.InstallManager);
 
+            ReturnStatusType returnStatus = ReturnStatusType.Success;
+
             try
             {
                 // No cleanup methods needed for PDU Manager.  This is handled in
@@ -3997,10 +4022,10 @@ namespace IXVEVO.InstallManager.CSI
             catch (Exception exception)
             {
                 m_logger.LogError("Exception Caught: " + exception.Message, LogCat.InstallManager);
-                throw;
+                returnStatus = ReturnStatusType.FinishFailError;
             }
 
-            FireFinishInstallCompleteEvent("FinishInstall", new CompletionEventData(StatusEventType.FinishInstallEvent, ReturnStatusType.Success));
+            FireFinishInstallCompleteEvent("FinishInstall", new CompletionEventData(StatusEventType.FinishInstallEvent, returnStatus));
 
             StopThreadWatchDogTimer();
             m_canCancel = true;
@@ -4058,14 +4083,12 @@ namespace IXVEVO.InstallManager.CSI
 
                 m_logger.LogInfo("Calling PDU Manager Cleanup()...", LogCat.InstallManager);
 
-                // The PDU cleanup result is discarded, so the completion status is always Success
-                // unless an exception escapes.
-                m_pduManager.Cleanup();
+                returnStatus = m_pduManager.Cleanup();
             }
             catch (Exception exception)
             {
                 m_logger.LogError("Exception Caught: " + exception.Message, LogCat.InstallManager);
-                throw;
+                returnStatus = ReturnStatusType.FinishFailError;
             }
 
             UnSubscribeToPDUMgrEvents();
@@ -4093,15 +4116,25 @@ namespace IXVEVO.InstallManager.CSI
 
             try
             {
-                // The uninstall results of both managers are discarded here, unlike the
-                // synchronous path, which combines them.
-                m_pduManager.Uninstall();
-                m_connectionManager.Uninstall();
+                // The uninstall results of both managers are combined as on the synchronous path:
+                // the PDU status controls first, then a connection error or warning.
+                ReturnStatusType pduReturnStatus = m_pduManager.Uninstall();
+                ReturnStatusType cmReturnStatus = m_connectionManager.Uninstall();
+                returnStatus = pduReturnStatus;
+
+                if (cmReturnStatus == ReturnStatusType.FinishFailError)
+                {
+                    returnStatus = ReturnStatusType.FinishFailError;
+                }
+                else if ((pduReturnStatus == ReturnStatusType.Success) && (cmReturnStatus == ReturnStatusType.FinishFailWarning))
+                {
+                    returnStatus = ReturnStatusType.FinishFailWarning;
+                }
             }
             catch (Exception exception)
             {
                 m_logger.LogError("Exception Caught: " + exception.Message, LogCat.InstallManager);
-                throw;
+                returnStatus = ReturnStatusType.FinishFailError;
             }
 
             UnSubscribeToPDUMgrEvents();

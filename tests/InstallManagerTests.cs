@@ -69,7 +69,7 @@ namespace IXVEVO.InstallManager.Tests
         }
 
         [Fact]
-        public void RunSystemChecksOnItsOwnThread_SupportsThisSystem()
+        public void RunSystemChecksOnItsOwnThread_SupportsThisSystem_EachTimeItRuns()
         {
             using (TestInstaller installer = Initialized())
             {
@@ -79,6 +79,19 @@ namespace IXVEVO.InstallManager.Tests
                 Assert.Equal(ReturnStatusType.Success, completion.Status);
                 Assert.True(manager.IsSystemChecksComplete);
                 Assert.Equal(100, manager.SystemChecksPercentComplete);
+
+                Assert.Equal(ReturnStatusType.Success, TestInstaller.RunStep(handler => manager.SystemChecksComplete += handler, () => manager.RunSystemChecks(true)).Status);
+            }
+        }
+
+        [Fact]
+        public void AnErrorOnAStepsThread_EndsTheStepWithFinishFailError()
+        {
+            using (TestInstaller installer = Initialized(config => config.Replace("MinimumVersion=\"3.0\"", "MinimumVersion=\"three\"")))
+            {
+                CSI.InstallManager manager = installer.Manager;
+
+                Assert.Equal(ReturnStatusType.FinishFailError, TestInstaller.RunStep(handler => manager.SystemChecksComplete += handler, () => manager.RunSystemChecks(true)).Status);
             }
         }
 
@@ -162,6 +175,18 @@ namespace IXVEVO.InstallManager.Tests
                 Assert.Equal(ReturnStatusType.Success, manager.Uninstall(false));
                 Assert.True(manager.IsUninstallComplete);
                 Assert.False(File.Exists(installer.Graph.InstallDataPath));
+            }
+        }
+
+        [Fact]
+        public void UninstallOnItsOwnThread_ReportsAnEngineThatFails_AsTheSynchronousOneDoes()
+        {
+            using (TestInstaller installer = Initialized(config => config.Replace("ClassName=\"StandInPDUEngine\" PDUTypeID=\"2\"", "ClassName=\"FailingUninstallEngine\" PDUTypeID=\"2\"")))
+            {
+                CSI.InstallManager manager = installer.Manager;
+
+                Assert.Equal(ReturnStatusType.Failure, TestInstaller.RunStep(handler => manager.UninstallComplete += handler, () => manager.Uninstall(true)).Status);
+                Assert.Equal(ReturnStatusType.Failure, manager.Uninstall(false));
             }
         }
 

@@ -3,9 +3,12 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using IXVEVO.CommonTools.CSI;
 using IXVEVO.CommonTypes.CSI;
+using IXVEVO.InstallConfig.CSI;
 using IXVEVO.InstallManager.Example;
 using IXVEVO.InstallTools.CSI;
+using IXVEVO.PDUObjects.CSI;
 using Xunit;
 
 // Tests that start the helper share its one port, so no tests run in parallel.
@@ -31,7 +34,8 @@ namespace IXVEVO.InstallManager.Tests
         {
             Work = Path.Combine(Path.GetTempPath(), "installmanager-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Work);
-            Graph = new InstallerGraph(Copy("InstallerConfig.xml", editConfig), Copy("devices.xml", editDevices), Path.Combine(Folder, "strings"), Work, new InstallOptions(args));
+            Graph = new InstallerGraph(Copy("InstallerConfig.xml", editConfig), Copy("devices.xml", editDevices), Path.Combine(Folder, "strings"), Work, new InstallOptions(args),
+                container => container.RegisterType<IPDUEngine, FailingUninstallEngine>(typeof(FailingUninstallEngine).Name));
         }
 
         public string Work { get; private set; }
@@ -123,6 +127,23 @@ namespace IXVEVO.InstallManager.Tests
             string text = File.ReadAllText(Path.Combine(Folder, name));
             File.WriteAllText(path, edit == null ? text : edit(text));
             return path;
+        }
+    }
+
+    /// <summary>
+    /// An engine whose uninstall fails; a test's config names it by its class name.
+    /// </summary>
+    public class FailingUninstallEngine : StandInPDUEngine
+    {
+        public FailingUninstallEngine(ILogger logger, IInstallerConfig installerConfig, IStringLookup stringLookup)
+            : base(logger, installerConfig, stringLookup)
+        {
+        }
+
+        public override ReturnStatusType Uninstall()
+        {
+            base.Uninstall();
+            return ReturnStatusType.Failure;
         }
     }
 }
