@@ -103,25 +103,17 @@ namespace IXVEVO.InstallManager.Tests
             string helper = Path.Combine(folder, "hpbcsiServiceMarshaller.exe");
             File.WriteAllText(helper, "#!/bin/sh\nyes output | head -c 300000\nyes error | head -c 300000 >&2\necho done\n");
             Process.Start("chmod", "+x " + helper).WaitForExit();
-            string path = Environment.GetEnvironmentVariable("PATH");
-            string workingDirectory = Directory.GetCurrentDirectory();
-            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
-            Directory.SetCurrentDirectory(folder);
-            try
+
+            TestInstaller.WithPathAndWorkingDirectory(folder + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"), folder, () =>
             {
                 Assert.True(m_processManager.StartService(m_installerEvent.EventName));
                 for (int wait = 0; wait < 100 && m_processManager.IsRunning(); wait++)
                 {
                     System.Threading.Thread.Sleep(100);
                 }
+            });
 
-                Assert.False(m_processManager.IsRunning());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PATH", path);
-                Directory.SetCurrentDirectory(workingDirectory);
-            }
+            Assert.False(m_processManager.IsRunning());
         }
 
         [Fact]

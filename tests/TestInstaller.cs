@@ -66,10 +66,18 @@ namespace IXVEVO.InstallManager.Tests
         /// </summary>
         public static void WithoutHelperOnPath(Action action)
         {
+            WithPathAndWorkingDirectory("/nonexistent", Path.GetTempPath(), action);
+        }
+
+        /// <summary>
+        /// Runs an action with another PATH and working directory, where the process manager looks for the helper.
+        /// </summary>
+        public static void WithPathAndWorkingDirectory(string newPath, string newWorkingDirectory, Action action)
+        {
             string path = Environment.GetEnvironmentVariable("PATH");
             string workingDirectory = Directory.GetCurrentDirectory();
-            Environment.SetEnvironmentVariable("PATH", "/nonexistent");
-            Directory.SetCurrentDirectory(Path.GetTempPath());
+            Environment.SetEnvironmentVariable("PATH", newPath);
+            Directory.SetCurrentDirectory(newWorkingDirectory);
             try
             {
                 action();
